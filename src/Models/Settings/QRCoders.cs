@@ -6,7 +6,7 @@ namespace MultiPlug.Ext.QRCoder.Models.Settings
 {
     public class QRCoders : MultiPlugBase
     {
-        public List<Properties> QRCoderComponents { get; set; }
+        public List<QRCoder.Properties> QRCoderComponents { get; set; }
 
     }
 }
