@@ -43,6 +43,7 @@ namespace MultiPlug.Host
         public Program(string theSettingsFile)
         {
             m_SettingsFile = theSettingsFile;
+            // The extension raises both without a null check; each delivery reads its Subscriptions anew.
             m_Extension.EventsUpdated += (sender, theEvents) => HookEvents();
             m_Extension.SubscriptionsUpdated += (sender, theSubscriptions) => { };
 
@@ -74,6 +75,7 @@ namespace MultiPlug.Host
                     aContext.Response.StatusCode = (int)HttpStatusCode.InternalServerError;
                 }
                 aContext.Response.Close();
+                // Adding a coder raises no EventsUpdated; events are delivered only within requests, so this saves after them too.
                 HookEvents();
                 File.WriteAllText(m_SettingsFile, JsonConvert.SerializeObject(m_Extension.Save(), Formatting.Indented));
             }

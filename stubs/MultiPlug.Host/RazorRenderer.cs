@@ -41,7 +41,7 @@ namespace MultiPlug.Host
             {
                 DefaultNamespace = "MultiPlug.Host.Templates",
                 DefaultClassName = "Template",
-                GeneratedClassContext = new GeneratedClassContext("Execute", "Write", "WriteLiteral", "WriteTo", "WriteLiteralTo", "Template", "DefineSection")
+                GeneratedClassContext = new GeneratedClassContext("Execute", "Write", "WriteLiteral", null, null, null, "DefineSection")
             };
             aHost.NamespaceImports.Add("System");
             aHost.NamespaceImports.Add("System.Linq");
