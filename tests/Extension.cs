@@ -47,6 +47,13 @@ namespace MultiPlug.Ext.QRCoder.Tests
             return Core.Instance.QRCoders.Single(q => q.Properties.Event.Guid == aGuid);
         }
 
+        public static QRCoderComponent SubscribedCoder()
+        {
+            QRCoderComponent aCoder = NewCoder();
+            Post(aCoder, "3", new[] { "" }, new[] { "button" });
+            return aCoder;
+        }
+
         // Posts the edit page's form as it stands, with these subscription rows.
         public static Response Post(QRCoderComponent theCoder, string thePixels, string[] theSubscriptionGuids, string[] theSubscriptionIds)
         {

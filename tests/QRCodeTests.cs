@@ -12,13 +12,6 @@ namespace MultiPlug.Ext.QRCoder.Tests
 {
     public class QRCodeTests
     {
-        private static QRCoderComponent SubscribedCoder()
-        {
-            QRCoderComponent aCoder = NewCoder();
-            Post(aCoder, "3", new[] { "" }, new[] { "button" });
-            return aCoder;
-        }
-
         [Fact]
         public void PayloadWithTheSubscriptionKeyMakesAQRCodeOfItsURL()
         {

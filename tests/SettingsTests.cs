@@ -101,8 +101,7 @@ namespace MultiPlug.Ext.QRCoder.Tests
         [Fact]
         public void DeletingASubscriptionNeedsItsGuid()
         {
-            QRCoderComponent aCoder = NewCoder();
-            Post(aCoder, "10", new[] { "" }, new[] { "button" });
+            QRCoderComponent aCoder = SubscribedCoder();
             string aGuid = aCoder.Properties.Event.Guid;
             int aSubscriptionsUpdates = SubscriptionsUpdates;
 
@@ -119,8 +118,7 @@ namespace MultiPlug.Ext.QRCoder.Tests
         [Fact]
         public void DeletingACoderRemovesItsEventAndSubscriptions()
         {
-            QRCoderComponent aCoder = NewCoder();
-            Post(aCoder, "10", new[] { "" }, new[] { "button" });
+            QRCoderComponent aCoder = SubscribedCoder();
 
             var aResponse = Call("qrcoder/delete", "Get", SettingsPage, aCoder.Properties.Event.Guid);
 
