@@ -27,7 +27,7 @@ namespace MultiPlug.Ext.QRCoder.Components.QRCoder
             Properties.SubscriptionKey = "url";
             Properties.PixelsPerModule = 10;
 
-            m_EventConsumer = new EventConsumerA(Properties);
+            m_EventConsumer = new QRCodeEventConsumer(Properties);
         }
 
         public void UpdateProperties(MultiPlug.Ext.QRCoder.Models.QRCoder.Properties theProperties)

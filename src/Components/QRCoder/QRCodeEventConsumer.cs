@@ -10,14 +10,14 @@ using QRCoder;
 
 namespace MultiPlug.Ext.QRCoder.Components.QRCoder
 {
-    public class EventConsumerA : EventConsumer
+    public class QRCodeEventConsumer : EventConsumer
     {
         private Models.QRCoder.Properties m_Properties;
         private Dictionary<string, string> CreatedQRCodes = new Dictionary<string, string>();
 
         private EventProducer m_EventProducer = new EventProducer();
 
-        public EventConsumerA( Models.QRCoder.Properties theProperties)
+        public QRCodeEventConsumer( Models.QRCoder.Properties theProperties)
         {
             m_Properties = theProperties;
             m_Properties.Event.Object = m_EventProducer;
