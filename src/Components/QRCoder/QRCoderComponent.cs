@@ -96,11 +96,11 @@ namespace MultiPlug.Ext.QRCoder.Components.QRCoder
         {
             bool ListUpdated = false;
 
-            IEnumerable<Subscription> Removedtems = theCurrentList.Where(e => theNewList.FirstOrDefault(ne => ne.Guid == e.Guid) == null).ToList();
-            if (Removedtems.Count() > 0)
+            IEnumerable<Subscription> RemovedItems = theCurrentList.Where(e => theNewList.FirstOrDefault(ne => ne.Guid == e.Guid) == null).ToList();
+            if (RemovedItems.Count() > 0)
             {
-                theCurrentList.RemoveAll(s => Removedtems.Contains(s));
-                foreach (Subscription item in Removedtems)
+                theCurrentList.RemoveAll(s => RemovedItems.Contains(s));
+                foreach (Subscription item in RemovedItems)
                 {
                     item.EventConsumer = null;
                     item.Dispose();

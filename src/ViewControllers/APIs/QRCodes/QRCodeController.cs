@@ -29,12 +29,12 @@ namespace MultiPlug.Ext.QRCoder.ViewControllers.APIs.QRCodes
             try
             {
 
-                using (Image iimage = System.Drawing.Image.FromFile(file))
+                using (Image aImage = System.Drawing.Image.FromFile(file))
                 {
 
                     using (MemoryStream m = new MemoryStream())
                     {
-                        iimage.Save(m, iimage.RawFormat);
+                        aImage.Save(m, aImage.RawFormat);
                         image = m.ToArray();
                     }
                 }
