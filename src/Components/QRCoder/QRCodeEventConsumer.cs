@@ -47,18 +47,15 @@ namespace MultiPlug.Ext.QRCoder.Components.QRCoder
                         {
                             using (QRCode qrCode = new QRCode(qrCodeData))
                             {
-                                using (MemoryStream qrCodeStream = new MemoryStream())
+                                aFileName = Guid.NewGuid().ToString() + ".jpg";
+                                string aPath = Path.Combine(Core.Instance.QRCodeFolder, aFileName);
+
+                                using (Bitmap qrCodeBitMap = qrCode.GetGraphic(m_Properties.PixelsPerModule))
                                 {
-                                    aFileName = Guid.NewGuid().ToString() + ".jpg";
-                                    string aPath = Path.Combine(Core.Instance.QRCodeFolder, aFileName);
-
-                                    using (Bitmap qrCodeBitMap = qrCode.GetGraphic(m_Properties.PixelsPerModule))
-                                    {
-                                        qrCodeBitMap.Save(aPath, ImageFormat.Jpeg);
-                                    }
-
-                                    CreatedQRCodes.Add(aPair.Value, aFileName);
+                                    qrCodeBitMap.Save(aPath, ImageFormat.Jpeg);
                                 }
+
+                                CreatedQRCodes.Add(aPair.Value, aFileName);
                             }
                         }
                     }
